@@ -9,7 +9,7 @@ namespace SetupLauncher
 {
     internal static class Program
     {
-        private static string _Log = string.Empty;
+        private static string _log = string.Empty;
 
         private static void CopyResourceFiles(string path)
         {
@@ -28,7 +28,7 @@ namespace SetupLauncher
                 }
                 catch (Exception ex)
                 {
-                    _Log += $"{relative}\r\n{ex}\r\n";
+                    _log += $"{relative}\r\n{ex}\r\n";
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace SetupLauncher
                 }
                 catch (Exception ex)
                 {
-                    _Log += $"{ex}\r\n";
+                    _log += $"{ex}\r\n";
                     return 1;
                 }
             }
@@ -98,10 +98,10 @@ namespace SetupLauncher
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(_Log))
+                    if (!string.IsNullOrEmpty(_log))
                     {
                         var logName = Path.GetFileName(Config.TempFolder);
-                        File.WriteAllText(Path.Combine(Path.GetTempPath(), logName + ".log"), _Log);
+                        File.WriteAllText(Path.Combine(Path.GetTempPath(), logName + ".log"), _log);
                     }
                 }
                 catch
